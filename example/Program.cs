@@ -33,6 +33,7 @@ public static class Program
 
     public static void BuildMenu()
     {
+        Joints.Clear();
         new GameObject("Start Button").AddComponent<LoadMainSceneOnClick>();
     }
 
@@ -98,11 +99,11 @@ public static class Program
         switch (command[0])
         {
             case "start":
-                GameObject.Find("Start Button").GetComponent<LoadMainSceneOnClick>().LoadSceneByIndex(1);
+                Find("Start Button").GetComponent<LoadMainSceneOnClick>().LoadSceneByIndex(1);
                 Console.WriteLine("scene " + Engine.sceneIndex);
                 break;
             case "menu":
-                GameObject.Find("Menu Button").GetComponent<LoadSceneOnClick>().LoadByIndex(0);
+                Find("Menu Button").GetComponent<LoadSceneOnClick>().LoadByIndex(0);
                 Console.WriteLine("scene " + Engine.sceneIndex);
                 break;
             case "run":
@@ -116,7 +117,7 @@ public static class Program
                 }
                 break;
             case "sensitivity":
-                GameObject.Find("Sensitivity Slider").GetComponent<Slider>().value = float.Parse(command[1], CultureInfo.InvariantCulture);
+                Find("Sensitivity Slider").GetComponent<Slider>().value = float.Parse(command[1], CultureInfo.InvariantCulture);
                 foreach (KinematicJoint joint in Joints.Values)
                 {
                     Arrow(joint, "PositionArrow").GetComponent<PositionArrow>().UpdateSensitivity();
@@ -131,12 +132,20 @@ public static class Program
                 Joints[command[1]].EnableJoint();
                 break;
             case "reset":
-                GameObject.Find("PlayerRecognizer").GetComponent<PlayerRecognizer>().resetPlayer();
+                Find("PlayerRecognizer").GetComponent<PlayerRecognizer>().resetPlayer();
                 break;
             default:
                 Console.WriteLine("unknown command: " + command[0]);
                 break;
         }
+    }
+
+    // The object that a command's button or slider sits on, which only one of the scenes has.
+    private static GameObject Find(string name)
+    {
+        GameObject found = GameObject.Find(name);
+        if (found == null) { throw new InvalidOperationException("No \"" + name + "\" in scene " + Engine.sceneIndex + "."); }
+        return found;
     }
 
     private static void RunFrame()
