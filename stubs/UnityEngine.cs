@@ -176,6 +176,7 @@ namespace UnityEngine
     {
         internal static List<GameObject> objects = new List<GameObject>();
         private static Dictionary<int, Action> scenes = new Dictionary<int, Action>();
+        private static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         public static int frameCount;
         public static int sceneIndex = -1;
 
@@ -223,18 +224,20 @@ namespace UnityEngine
             frameCount++;
         }
 
-        // Calls the script's own method of that name, private or not, as the engine does.
+        // Calls the script's own method of that name, private or not, as the engine does. Each
+        // type's method is looked up once.
         internal static void Call(Component component, string name)
         {
-            for (Type type = component.GetType(); type != typeof(Component); type = type.BaseType)
+            MethodInfo method;
+            if (!methods.TryGetValue((component.GetType(), name), out method))
             {
-                MethodInfo method = type.GetMethod(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                if (method != null)
+                for (Type type = component.GetType(); method == null && type != typeof(Component); type = type.BaseType)
                 {
-                    method.Invoke(component, BindingFlags.DoNotWrapExceptions, null, null, null);
-                    return;
+                    method = type.GetMethod(name, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
                 }
+                methods[(component.GetType(), name)] = method;
             }
+            method?.Invoke(component, BindingFlags.DoNotWrapExceptions, null, null, null);
         }
     }
 }

@@ -26,12 +26,10 @@ namespace Vectrosity
 
         public void Draw()
         {
+            Vector3 scale = drawTransform == null ? new Vector3(1f, 1f, 1f) : drawTransform.localScale;
+            Vector3 position = drawTransform == null ? new Vector3() : drawTransform.position;
             List<Vector2> screen = new List<Vector2>();
-            foreach (Vector2 p in points2)
-            {
-                if (drawTransform == null) { screen.Add(p); }
-                else { screen.Add(new Vector2(p.x * drawTransform.localScale.x + drawTransform.position.x, p.y * drawTransform.localScale.y + drawTransform.position.y)); }
-            }
+            foreach (Vector2 p in points2) { screen.Add(new Vector2(p.x * scale.x + position.x, p.y * scale.y + position.y)); }
             drawn[name] = screen;
         }
     }

@@ -5,7 +5,7 @@ using Xunit;
 
 public class ArrowTests
 {
-    private const float FocalLength = 365.5f;
+    private const float FocalLength = CoordinateMapper.DepthFocalLength;
 
     [Fact]
     public void ArrowsFollowTheMovingHand()

@@ -58,7 +58,7 @@ public class JointTrackingTests
         filter.setR(0.1);
         CameraSpacePoint estimate = new CameraSpacePoint();
         for (int i = 0; i < 50; i++) { estimate = filter.FilterAndUpdate(CSPMethods.create(1, 2, 3)); }
-        Assert.Equal(CSPMethods.create(1, 2, 3).Y, estimate.Y, 1e-3f);
+        Assert.Equal(2f, estimate.Y, 1e-3f);
         Assert.Equal(3.0, filter.getZ(), 1e-3);
 
         for (int i = 0; i < 50; i++)
