@@ -415,9 +415,9 @@ public class KinematicJoint : KinematicsObjects
             }
         }
 
-        // The body is dropped when its lean tracking state is NotTracked. The joint's own state is
+        // The body is dropped when it is no longer tracked. The joint's own state is
         // checked next, in TrackAndUpdate.
-        if (body == null || body.LeanTrackingState == TrackingState.NotTracked) { return; }
+        if (body == null || !body.IsTracked) { return; }
         Joint = body.Joints[JointType];
 
         TrackAndUpdate();

@@ -54,7 +54,7 @@ public class PlayerRecognizer : MonoBehaviour {
     private void checkTrackingState()
     {
         if (playerIndex == -1) { return; }
-        if (_bodyManager.BodyList[playerIndex] == null || _bodyManager.BodyList[playerIndex].LeanTrackingState == TrackingState.NotTracked)
+        if (_bodyManager.BodyList[playerIndex] == null || !_bodyManager.BodyList[playerIndex].IsTracked)
         {
             playerIndex = -1;
         }

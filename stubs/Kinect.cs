@@ -7,10 +7,15 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
-using RecordedFrame = System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<Windows.Kinect.JointType, Windows.Kinect.CameraSpacePoint>>;
 
 namespace Windows.Kinect
 {
+    // Each listed body's joints by slot, and the lean state of the bodies that list one.
+    internal class RecordedFrame : Dictionary<int, Dictionary<JointType, CameraSpacePoint>>
+    {
+        public Dictionary<int, TrackingState> Lean = new Dictionary<int, TrackingState>();
+    }
+
     public struct CameraSpacePoint
     {
         public float X;
@@ -77,7 +82,8 @@ namespace Windows.Kinect
         internal BodyFrame(RecordedFrame recorded) { this.recorded = recorded; }
 
         // Refreshes the given bodies in place, making those that are still null. A listed body is
-        // tracked with its listed joints; every other body and joint is not.
+        // tracked with its listed joints and its lean, Tracked unless listed; every other body and
+        // joint is not.
         public void GetAndRefreshBodyData(IList<Body> bodies)
         {
             for (int slot = 0; slot < bodies.Count; slot++)
@@ -86,7 +92,8 @@ namespace Windows.Kinect
                 Body body = bodies[slot];
                 Dictionary<JointType, CameraSpacePoint> joints;
                 body.IsTracked = recorded.TryGetValue(slot, out joints);
-                body.LeanTrackingState = body.IsTracked ? TrackingState.Tracked : TrackingState.NotTracked;
+                TrackingState lean;
+                body.LeanTrackingState = !body.IsTracked ? TrackingState.NotTracked : recorded.Lean.TryGetValue(slot, out lean) ? lean : TrackingState.Tracked;
                 foreach (JointType type in Enum.GetValues<JointType>())
                 {
                     Joint joint = new Joint();
@@ -206,8 +213,8 @@ namespace Windows.Kinect
             foreach (MultiSourceFrameReader reader in readers.ToArray()) { reader.Raise(); }
         }
 
-        // One line a frame, bodies separated by '|', each "slot Joint=x,y,z ..."; '-' is a frame
-        // with no body, and lines starting with '#' are skipped.
+        // One line a frame, bodies separated by '|', each "slot Joint=x,y,z ..." with an optional
+        // "Lean=State"; '-' is a frame with no body, and lines starting with '#' are skipped.
         private static List<RecordedFrame> Load(string path)
         {
             List<RecordedFrame> frames = new List<RecordedFrame>();
@@ -222,9 +229,11 @@ namespace Windows.Kinect
                     {
                         string[] parts = bodyText.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         Dictionary<JointType, CameraSpacePoint> joints = new Dictionary<JointType, CameraSpacePoint>();
+                        int slot = int.Parse(parts[0]);
                         for (int i = 1; i < parts.Length; i++)
                         {
                             string[] pair = parts[i].Split('=');
+                            if (pair[0] == "Lean") { frame.Lean[slot] = Enum.Parse<TrackingState>(pair[1]); continue; }
                             string[] xyz = pair[1].Split(',');
                             CameraSpacePoint point = new CameraSpacePoint();
                             point.X = float.Parse(xyz[0], CultureInfo.InvariantCulture);
@@ -232,7 +241,7 @@ namespace Windows.Kinect
                             point.Z = float.Parse(xyz[2], CultureInfo.InvariantCulture);
                             joints[Enum.Parse<JointType>(pair[0])] = point;
                         }
-                        frame[int.Parse(parts[0])] = joints;
+                        frame[slot] = joints;
                     }
                 }
                 frames.Add(frame);

@@ -42,6 +42,21 @@ public class JointTrackingTests
         Assert.True(joint.CurrentPosition.X > frozen.X);
     }
 
+    [Fact]
+    public void KeepsTrackingAPlayerWhoseLeanIsNotTracked()
+    {
+        Host.Load(1, Host.MovingHand(10).Replace("\n", " Lean=NotTracked\n"));
+        KinematicJoint joint = Program.Joints["HandRight"];
+        Host.Run(2);
+        for (int i = 0; i < 5; i++)
+        {
+            CameraSpacePoint last = joint.CurrentPosition;
+            Host.Run(1);
+            Assert.Equal(0, PlayerRecognizer.playerIndex);
+            Assert.True(joint.CurrentPosition.X > last.X);
+        }
+    }
+
     private static void AssertMeanOfLastBlock(List<CameraSpacePoint> samples, int rate, CameraSpacePoint displayed)
     {
         int end = samples.Count - samples.Count % rate;
