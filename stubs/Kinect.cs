@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace Windows.Kinect
 {
-    // Each listed body's joints by slot, and the lean state of the bodies that list one.
+    // Each listed body's joints and lean state by slot.
     internal class RecordedFrame : Dictionary<int, Dictionary<JointType, CameraSpacePoint>>
     {
         public Dictionary<int, TrackingState> Lean = new Dictionary<int, TrackingState>();
@@ -92,8 +92,7 @@ namespace Windows.Kinect
                 Body body = bodies[slot];
                 Dictionary<JointType, CameraSpacePoint> joints;
                 body.IsTracked = recorded.TryGetValue(slot, out joints);
-                TrackingState lean;
-                body.LeanTrackingState = !body.IsTracked ? TrackingState.NotTracked : recorded.Lean.TryGetValue(slot, out lean) ? lean : TrackingState.Tracked;
+                body.LeanTrackingState = body.IsTracked ? recorded.Lean[slot] : TrackingState.NotTracked;
                 foreach (JointType type in Enum.GetValues<JointType>())
                 {
                     Joint joint = new Joint();
@@ -230,6 +229,7 @@ namespace Windows.Kinect
                         string[] parts = bodyText.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         Dictionary<JointType, CameraSpacePoint> joints = new Dictionary<JointType, CameraSpacePoint>();
                         int slot = int.Parse(parts[0]);
+                        frame.Lean[slot] = TrackingState.Tracked;
                         for (int i = 1; i < parts.Length; i++)
                         {
                             string[] pair = parts[i].Split('=');
