@@ -165,14 +165,14 @@ public class KinematicJoint : KinematicsObjects
     public void setPreviousPosition(float x, float y, float z) { OldPosition = CSPMethods.create(x, y, z); }
     public void setCurrentPosition(float x, float y, float z) { CurrentPosition = CSPMethods.create(x, y, z); }
     public void setPreviousVelocity(float x, float y, float z) { OldVelocity = CSPMethods.create(x, y, z); }
-    public void setCurrentVeocity(float x, float y, float z) { CurrentVelocity = CSPMethods.create(x, y, z); }
+    public void setCurrentVelocity(float x, float y, float z) { CurrentVelocity = CSPMethods.create(x, y, z); }
     public void setPreviousAcceleration(float x, float y, float z) { OldAcceleration = CSPMethods.create(x, y, z); }
     public void setCurrentAcceleration(float x, float y, float z) { CurrentAcceleration = CSPMethods.create(x, y, z); }
     public void setInitialPosition(double x, double y, double z) { InitialPosition = CSPMethods.create(x, y, z); }
     public void setPreviousPosition(double x, double y, double z) { OldPosition = CSPMethods.create(x, y, z); }
     public void setCurrentPosition(double x, double y, double z) { CurrentPosition = CSPMethods.create(x, y, z); }
     public void setPreviousVelocity(double x, double y, double z) { OldVelocity = CSPMethods.create(x, y, z); }
-    public void setCurrentVeocity(double x, double y, double z) { CurrentVelocity = CSPMethods.create(x, y, z); }
+    public void setCurrentVelocity(double x, double y, double z) { CurrentVelocity = CSPMethods.create(x, y, z); }
     public void setPreviousAcceleration(double x, double y, double z) { OldAcceleration = CSPMethods.create(x, y, z); }
     public void setCurrentAcceleration(double x, double y, double z) { CurrentAcceleration = CSPMethods.create(x, y, z); }
 
