@@ -45,7 +45,7 @@ public class JointTrackingTests
     [Fact]
     public void KeepsTrackingAPlayerWhoseLeanIsNotTracked()
     {
-        Host.Load(1, Host.MovingHand(10).Replace("\n", " Lean=NotTracked\n"));
+        Host.Load(1, Host.MovingHand(10).Replace(System.Environment.NewLine, " Lean=NotTracked" + System.Environment.NewLine));
         KinematicJoint joint = Program.Joints["HandRight"];
         Host.Run(2);
         for (int i = 0; i < 5; i++)
